@@ -1,0 +1,100 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The start: does the engine's part. Loads a scene, then reads typed commands, one a line.
+/// </summary>
+public static class Program {
+	public static void Main(string[] args) {
+		Scenes.Register();
+		Host.Reset(Environment.TickCount);
+		object scene = args.Length > 0 ? Scene(args[0]) : 1;
+		if (!Host.IsScene(scene)) {
+			Console.WriteLine("Scene " + scene + " is not built.");
+			return;
+		}
+		Host.Load(scene);
+		Console.WriteLine("Loaded scene " + Application.loadedLevel + " \"" + Host.sceneName + "\". Type help for the commands.");
+		string line;
+		while ((line = Console.ReadLine()) != null) {
+			if (line.Trim().Length > 0) Console.WriteLine(Run(line));
+		}
+	}
+
+	static object Scene(string s) {
+		int index;
+		return int.TryParse(s, out index) ? (object)index : s;
+	}
+
+	/// <summary>
+	/// Runs one command and gives what it prints.
+	/// </summary>
+	public static string Run(string line) {
+		string[] w = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		KeyCode key;
+		switch (w[0]) {
+			case "click":
+				return w.Length < 3 ? "usage: click OBJECT METHOD [ARG]" : Click(w[1], w[2], w.Length > 3 ? w[3] : null);
+			case "hold":
+			case "release":
+				if (w.Length < 2 || !Enum.TryParse(w[1], out key)) return "keys: " + string.Join(", ", Enum.GetNames(typeof(KeyCode)));
+				if (w[0] == "hold") Host.Hold(key); else Host.Release(key);
+				return "ok";
+			case "tilt":
+				Host.Tilt(float.Parse(w[1], CultureInfo.InvariantCulture));
+				return "ok";
+			case "wait":
+				Host.Wait(float.Parse(w[1], CultureInfo.InvariantCulture));
+				return "ok";
+			case "show":
+				return w.Length > 1 ? ShowObject(string.Join(" ", w.Skip(1))) : Show();
+			default:
+				return "commands: click OBJECT METHOD [ARG], hold KEY, release KEY, tilt X, wait SECONDS, show, show OBJECT";
+		}
+	}
+
+	// A press of a UI control: calls the method on one of the object's scripts, or on the object itself.
+	static string Click(string name, string method, string arg) {
+		GameObject go = Host.Find(name);
+		if (go == null) return "no object " + name;
+		foreach (object target in Host.Components(go).Cast<object>().Append(go)) {
+			MethodInfo m = target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public);
+			if (m == null) continue;
+			object[] args = null;
+			if (m.GetParameters().Length == 1) {
+				Type t = m.GetParameters()[0].ParameterType;
+				args = new object[] { t == typeof(bool) ? (object)bool.Parse(arg) : int.Parse(arg) };
+			}
+			m.Invoke(target, args);
+			Host.Step();
+			return "ok";
+		}
+		return "no method " + method + " on " + name;
+	}
+
+	static string Speed(GameObject go) {
+		Rigidbody rb = go.GetComponent<Rigidbody>();
+		return rb == null ? "" : " speed " + Vector3.Distance(rb.velocity, Vector3.zero).ToString("0.0", CultureInfo.InvariantCulture);
+	}
+
+	static string Show() {
+		string s = "scene " + Application.loadedLevel + " \"" + Host.sceneName + "\"";
+		foreach (GameObject go in Host.Live()) {
+			Text t = go.GetComponent<Text>();
+			if (t != null) s += "\n" + go.name + ": " + t.text;
+		}
+		GameObject player = GameObject.FindGameObjectWithTag("Player");
+		if (player) s += "\nplayer " + player.name + ": position " + player.transform.position + Speed(player);
+		return s;
+	}
+
+	static string ShowObject(string name) {
+		GameObject go = Host.Find(name);
+		if (go == null) return "no object " + name;
+		return name + ": " + (go.activeInHierarchy ? "active" : "inactive") + ", position " + go.transform.position + Speed(go);
+	}
+}
