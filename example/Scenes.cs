@@ -234,7 +234,7 @@ public static class Scenes {
 		game.totalScoreTxt = score.totalScoreTxt = Txt("TotalScoreTxt", panel);
 		game.newBestImg = Obj("NewBestImg", panel, active: false);
 		game.FXExplosion = explosion;
-		game.Terrains = new[] { Obj("Terrain1", null, 132.8f, 74.4f, 83), Obj("Terrain2", null, 132.8f, 74.4f, 2782.8f) };
+		game.Terrains = new[] { Obj("Terrain1", null, 132.8f, 74.4f, 83), Obj("Terrain2", null, 132.8f, 74.4f, -2616.8f) };
 		game.musicSource = Add<AudioSource>("Music");
 		game.musicSource.loop = true;
 		game.newBestSource = Add<AudioSource>("NewBestSound");

@@ -362,11 +362,12 @@ public class CarAnimMovement : MonoBehaviour {
 				NOSSound.pitch=1f;
 				NOSSound.Stop();
 				showBrakeSprite=true;
-				// Skid trails and the brake sound start only above 20. isBrakeSound makes them
-				// fire once per brake press.
+				// Skid trails, skid sprites and the brake sound start only above 20. isBrakeSound
+				// makes them fire once per brake press.
 				if(rigidCar.velocity.z > 20 && !isBrakeSound) {
 					tireRenderer[0].enabled=true;
 					tireRenderer[1].enabled=true;
+					Brake();
 					isBrakeSound=true;
 					engineSound.Stop();
 					brakeSound.Play();
@@ -623,6 +624,7 @@ public class CarAnimMovement : MonoBehaviour {
 		if(!GameManager.gameover) {
 			tireRenderer[0].enabled=false;
 			tireRenderer[1].enabled=false;
+			showBrakeSprite=false;
 			engineSound.Play();
 			brakePressed=false;
 		}

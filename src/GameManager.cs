@@ -220,8 +220,6 @@ public class GameManager : MonoBehaviour {
 		
 	}
 	void GAMEOVERFNC(){
-		// Clearing gameover keeps the Update check from starting this again.
-		gameover = false;
 		player.GetComponent<CarAnimMovement> ().topSpeedEntered = false;
 		player.GetComponent<CarAnimMovement> ().oppositeLaneEntered = false;
 		player.GetComponent<CarAnimMovement> ().DisableSmasherMode ();
