@@ -110,7 +110,7 @@ public static class Scenes {
 		GameObject car = Obj("Traffic" + n);
 		car.tag = "Traffic";
 		car.AddComponent<Rigidbody>();
-		Box(car, 1.8f, 1.5f, 4);
+		Box(car, 1.6f, 1.5f, 4);
 		Obj("RayPt", car, 0, 0.5f, 2.1f);
 		Obj("Model", Obj("Body", car)).AddComponent<Animation>();
 		TrafficCarScript script = car.AddComponent<TrafficCarScript>();
@@ -138,7 +138,7 @@ public static class Scenes {
 		engine.clip = move.engineClip;
 		move.crashClips = Clips("Crash", 3);
 		move.carBody = Obj("Body", car);
-		Box(Obj("BodyCollider", move.carBody), 1.6f, 1.5f, 4);
+		Box(Obj("BodyCollider", move.carBody), 1.4f, 1.5f, 4);
 		move.headLightL = Add<Light>("HeadLightL", car);
 		move.headLightL.transform.position = new Vector3(-0.6f, 0.5f, 2.1f);
 		move.headLightR = Add<Light>("HeadLightR", car);

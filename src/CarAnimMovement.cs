@@ -709,7 +709,7 @@ public class CarAnimMovement : MonoBehaviour {
 			rigidCar.angularVelocity=Vector3.zero;
 			// The body collider becomes a trigger so the wreck does not collide again before the
 			// respawn.
-			carBody.GetComponent<BoxCollider>().isTrigger = true;
+			carBody.transform.GetChild(0).GetComponent<BoxCollider>().isTrigger = true;
 			Invoke("bringNewCar", 1.5f);
 		}
 	}
