@@ -21,7 +21,11 @@ public static class Program {
 		Console.WriteLine("Loaded scene " + Application.loadedLevel + " \"" + Host.sceneName + "\". Type help for the commands.");
 		string line;
 		while ((line = Console.ReadLine()) != null) {
-			if (line.Trim().Length > 0) Console.WriteLine(Run(line));
+			try {
+				if (line.Trim().Length > 0) Console.WriteLine(Run(line));
+			} catch (Exception e) {
+				Console.WriteLine("error: " + (e.InnerException ?? e).Message);
+			}
 		}
 	}
 
@@ -69,8 +73,11 @@ public static class Program {
 				Type t = m.GetParameters()[0].ParameterType;
 				args = new object[] { t == typeof(bool) ? (object)bool.Parse(arg) : int.Parse(arg) };
 			}
+			int loads = Host.loads;
 			m.Invoke(target, args);
 			Host.Step();
+			// A scene that the press loaded shows its first frame before the next press.
+			if (Host.loads != loads) Host.Step();
 			return "ok";
 		}
 		return "no method " + method + " on " + name;

@@ -61,7 +61,6 @@ public class GarageTests : Play {
 		Do("click GarageManager NextBtn", "click GarageManager SelectCar");
 		Assert.Equal(1, PlayerPrefs.GetInt("selectedCar", 0));
 		Do("click GarageManager LoadLevel 2");
-		Host.Step();
 		Assert.Equal("P2", Player.name);
 		Assert.False(On("P1"));
 	}

@@ -37,7 +37,6 @@ public abstract class Play {
 		Load(1);
 		foreach (string c in clicks) Do("click GarageManager " + c);
 		Do("click GarageManager LoadLevel 2");
-		Host.Step();
 	}
 
 	protected static void Until(Func<bool> done, float seconds) {

@@ -37,7 +37,7 @@ namespace UnityEngine {
 	public static class Host {
 		public const float FrameSeconds = 0.02f;
 		public static string sceneName = "";
-		public static int frame;
+		public static int frame, loads;
 		static double clock;
 		internal static List<GameObject> objects = new List<GameObject>();
 		internal static List<Object> destroyQueue = new List<Object>();
@@ -67,6 +67,7 @@ namespace UnityEngine {
 			objects.Clear();
 			invokes.Clear();
 			Application.loadedLevel = index;
+			loads++;
 			sceneName = scenes[index].name;
 			building = true;
 			scenes[index].build();
