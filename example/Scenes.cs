@@ -103,6 +103,7 @@ public static class Scenes {
 		mission.missionAccompImg = Obj("MissionAccomplishedImg", ui, active: false);
 		mission.missionFailedImg = Obj("MissionFailedImg", ui, active: false);
 		RunObjects();
+		Host.Find("TimeBar").SetActive(false);
 	}
 
 	// A traffic car template: tagged "Traffic", child 0 the ray point just ahead of the front, child 1 the body.

@@ -186,6 +186,7 @@ public class CarAnimMovement : MonoBehaviour {
 		CarAnimMovement.shouldSpawn=false;
 		CarAnimMovement.isBrakeSound=false;
 		CarAnimMovement.showBrakeSprite=false;
+		MissionManager.isObjectiveMet=false;
 	}
 	/// <summary>
 	/// Called by Invoke after the car has sat at the current gear's cap. The guard stops currentTop
