@@ -18,6 +18,7 @@ public static class Program {
 			return;
 		}
 		Host.Load(scene);
+		Host.Step();
 		Console.WriteLine("Loaded scene " + Application.loadedLevel + " \"" + Host.sceneName + "\". Type help for the commands.");
 		string line;
 		while ((line = Console.ReadLine()) != null) {
