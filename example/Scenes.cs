@@ -8,7 +8,7 @@ public static class Scenes {
 	public static void Register() {
 		Host.Register(0, "Main Menu", MainMenu);
 		Host.Register(1, "Garage", Garage);
-		Host.Register(2, "Run", Run);
+		Host.Register(2, "Run", RunObjects);
 		Host.Register(3, "Career", Career);
 	}
 
@@ -84,10 +84,6 @@ public static class Scenes {
 		garage.insufficientSound = Add<AudioSource>("InsufficientSound", sound);
 		garage.musicSource = music;
 		garage.musicClips = Clips("GarageMusic", 3);
-	}
-
-	static void Run() {
-		RunObjects();
 	}
 
 	static void Career() {

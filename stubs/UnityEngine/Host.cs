@@ -60,8 +60,7 @@ namespace UnityEngine {
 
 		// Loads a scene by build index or name: the old scene's objects and invokes go, the new one is built and awoken.
 		public static bool Load(object scene) {
-			int index = -1;
-			foreach (var s in scenes) if (s.Key.Equals(scene) || s.Value.name.Equals(scene)) index = s.Key;
+			int index = Index(scene);
 			if (index < 0) return false;
 			foreach (GameObject o in objects) o.destroyed = true;
 			objects.Clear();
@@ -76,7 +75,12 @@ namespace UnityEngine {
 			return true;
 		}
 
-		public static bool IsScene(object scene) { return scenes.Keys.Any(k => k.Equals(scene)) || scenes.Values.Any(v => v.name.Equals(scene)); }
+		public static bool IsScene(object scene) { return Index(scene) >= 0; }
+
+		static int Index(object scene) {
+			foreach (var s in scenes) if (s.Key.Equals(scene) || s.Value.name.Equals(scene)) return s.Key;
+			return -1;
+		}
 
 		// Takes an object and its children out of the scene: a template that is neither found nor run.
 		public static GameObject Prefab(GameObject root) {
