@@ -533,7 +533,7 @@ public class CarAnimMovement : MonoBehaviour {
 	/// streak and lets Update start a new chain.
 	/// </summary>
 	void IncrementTopSpeedTime() {
-		if(carVel.z > 50) {
+		if(rigidCar.velocity.z > 50) {
 			FxFirework.SetActive(true);
 			topSpeedBar.SetActive(true);
 			topSpeedCurrentTime++;

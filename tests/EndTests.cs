@@ -23,12 +23,17 @@ public class EndTests : Play {
 		Assert.Equal("100", Txt("TimeTxt"));
 		Wait(1);
 		Assert.Equal("99", Txt("TimeTxt"));
+		Do("hold UpArrow");
 		Until(() => Txt("TimeTxt") == "0", 100);
 		Host.Step();
 		Assert.True(On("ScorePanel"));
 		Assert.False(On("TimeBar"));
-		Wait(2);
-		Assert.Equal(0, Speed);
+		int topSpeed = CarAnimMovement.topSpeedTime;
+		Wait(4);
+		// Only the force the last frame queued (20 * 0.02) is left on the stopped car.
+		Assert.InRange(Speed, -0.4f, 0);
+		Assert.Equal(topSpeed, CarAnimMovement.topSpeedTime);
+		Assert.Equal("" + topSpeed * 10, Txt("TopspeedCashTxt"));
 		Assert.Equal(GameManager.score, PlayerPrefs.GetInt(GameManager.HSTIMETRIALKEY, 0));
 		Assert.Equal(5, PlayerPrefs.GetInt(GameManager.HSENDLESSKEY, 0));
 	}
