@@ -37,7 +37,8 @@ namespace UnityEngine {
 	public static class Host {
 		public const float FrameSeconds = 0.02f;
 		public static string sceneName = "";
-		public static int frame, loads;
+		public static int loads;
+		static int frame;
 		static double clock;
 		internal static List<GameObject> objects = new List<GameObject>();
 		internal static List<Object> destroyQueue = new List<Object>();

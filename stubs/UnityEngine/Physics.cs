@@ -59,7 +59,7 @@ namespace UnityEngine {
 	public static class Physics {
 		static HashSet<(BoxCollider, BoxCollider)> touching = new HashSet<(BoxCollider, BoxCollider)>();
 
-		static IEnumerable<BoxCollider> Boxes() {
+		static List<BoxCollider> Boxes() {
 			return Host.Live().SelectMany(o => o.components.OfType<BoxCollider>()).Where(c => c.enabled).ToList();
 		}
 
@@ -75,7 +75,7 @@ namespace UnityEngine {
 				rb.transform.position += rb.velocity * dt;
 				rb.velocity = rb.velocity * System.Math.Max(0, 1 - rb.drag * dt);
 			}
-			List<BoxCollider> boxes = Boxes().ToList();
+			List<BoxCollider> boxes = Boxes();
 			var now = new HashSet<(BoxCollider, BoxCollider)>();
 			var begun = new List<(BoxCollider, BoxCollider)>();
 			for (int i = 0; i < boxes.Count; i++) {
