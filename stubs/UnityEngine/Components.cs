@@ -1,7 +1,5 @@
 // Stand-in for the game engine's API (not the engine itself): components that hold state for the scripts.
 // Nothing is rendered and no sound is played.
-using System.Collections.Generic;
-
 namespace UnityEngine {
 	public class AudioClip : Object {
 		public string name = "";
@@ -23,14 +21,11 @@ namespace UnityEngine {
 	}
 
 	public class Animator : Behaviour {
-		readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-		public void SetBool(string name, bool value) { bools[name] = value; }
-		public bool GetBool(string name) { bool b; return bools.TryGetValue(name, out b) && b; }
+		public void SetBool(string name, bool value) { }
 	}
 
 	public class Animation : Behaviour {
-		public bool isPlaying { get; private set; }
-		public bool Play() { isPlaying = true; return true; }
+		public void Play() { }
 	}
 
 	public class Light : Behaviour {

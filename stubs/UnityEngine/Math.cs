@@ -49,14 +49,13 @@ namespace UnityEngine {
 		}
 	}
 
+	// Colours only tint debug lines, which are not drawn.
 	public struct Color {
-		public float r, g, b;
-		public Color(float r, float g, float b) { this.r = r; this.g = g; this.b = b; }
-		public static Color red { get { return new Color(1, 0, 0); } }
-		public static Color green { get { return new Color(0, 1, 0); } }
-		public static Color blue { get { return new Color(0, 0, 1); } }
-		public static Color black { get { return new Color(0, 0, 0); } }
-		public static Color yellow { get { return new Color(1, 0.92f, 0.016f); } }
+		public static Color red { get { return new Color(); } }
+		public static Color green { get { return new Color(); } }
+		public static Color blue { get { return new Color(); } }
+		public static Color black { get { return new Color(); } }
+		public static Color yellow { get { return new Color(); } }
 	}
 
 	public static class Mathf {

@@ -36,10 +36,9 @@ namespace UnityEngine {
 	}
 
 	public class BoxCollider : Collider {
-		public Vector3 center;
 		public Vector3 size = new Vector3(1, 1, 1);
-		internal Vector3 min { get { return transform.position + center - size * 0.5f; } }
-		internal Vector3 max { get { return transform.position + center + size * 0.5f; } }
+		internal Vector3 min { get { return transform.position - size * 0.5f; } }
+		internal Vector3 max { get { return transform.position + size * 0.5f; } }
 	}
 
 	public struct ContactPoint {
@@ -53,7 +52,6 @@ namespace UnityEngine {
 
 	public struct RaycastHit {
 		public Transform transform;
-		public float distance;
 	}
 
 	public static class Physics {
@@ -153,7 +151,6 @@ namespace UnityEngine {
 				found = true;
 				Rigidbody rb = box.body;
 				hitInfo.transform = rb != null ? rb.transform : box.transform;
-				hitInfo.distance = enter;
 			}
 			return found;
 		}
