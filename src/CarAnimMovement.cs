@@ -164,7 +164,7 @@ public class CarAnimMovement : MonoBehaviour {
 		rigidCar = gameObject.GetComponent<Rigidbody>();
 		engineSound = gameObject.GetComponent<AudioSource>();
 		// The crash clip is picked once here, so every crash in this session plays the same clip.
-		clipToPlay = UnityEngine.Random.Range(0, crashClips.Length - 1);
+		clipToPlay = UnityEngine.Random.Range(0, crashClips.Length);
 	}
 	/// <summary>
 	/// These counters are static and survive a scene reload, so they are cleared each time a run
@@ -391,6 +391,7 @@ public class CarAnimMovement : MonoBehaviour {
 				tireRenderer[0].enabled=false;
 				tireRenderer[1].enabled=false;
 				showBrakeSprite=false;
+				isBrakeSound=false;
 				engineSound.Play();
 			} else {
 				NOSSound.pitch=1f;
@@ -626,6 +627,7 @@ public class CarAnimMovement : MonoBehaviour {
 			tireRenderer[0].enabled=false;
 			tireRenderer[1].enabled=false;
 			showBrakeSprite=false;
+			isBrakeSound=false;
 			engineSound.Play();
 			brakePressed=false;
 		}
@@ -759,6 +761,9 @@ public class CarAnimMovement : MonoBehaviour {
 			if (NOS < 100) {
 				NOS += 10;
 			}
+			NOSSlider.value=NOS;
+			NOSSlider.gameObject.SetActive(true);
+			nosBtn.SetActive(true);
 			other.gameObject.name = "tagged";
 			if(transform.position.x < -1) {
 				closeCallsOpposite++;

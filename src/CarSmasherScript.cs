@@ -11,6 +11,8 @@ public class CarSmasherScript : MonoBehaviour {
 		hits = 0;
 		player = GameObject.FindGameObjectWithTag ("Player");
 		cheers = GameObject.Find ("Cheers");
+	}
+	void OnEnable () {
 		Invoke ("StartTurboSound", 0.6f);
 	}
 	
@@ -51,7 +53,7 @@ public class CarSmasherScript : MonoBehaviour {
 	}
 	// DisableSmasher
 	void OnDisable(){
-		// Turns the turbo child off; the Start invoke turns it on again after 0.6 s when the
+		// Turns the turbo child off; the OnEnable invoke turns it on again after 0.6 s when the
 		// smasher is next enabled.
 		transform.GetChild (1).gameObject.SetActive (false);
 	}

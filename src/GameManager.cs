@@ -85,7 +85,7 @@ public class GameManager : MonoBehaviour {
 		}
 		scoreMainTxt = GameObject.Find ("ScoreTxtMain").GetComponent<Text> (); 
 		// GAMETYPE
-		if (GarageManager.gameType == 1) {	
+		if (GarageManager.gameType == 1 && !GarageManager.isCareer) {	
 			timeBar.SetActive (true);
 		} else if (!GarageManager.isCareer && GarageManager.gameType != 0) {
 			timeBar.SetActive (false);
@@ -141,7 +141,7 @@ public class GameManager : MonoBehaviour {
 		player = GameObject.FindGameObjectWithTag ("Player");
 		rbPlayer = player.GetComponent<Rigidbody> ();
 		
-		if (GarageManager.gameType == 1) {
+		if (GarageManager.gameType == 1 && !GarageManager.isCareer) {
 			Timer (); 
 		}
 		// TERRAIN
@@ -317,6 +317,7 @@ public class GameManager : MonoBehaviour {
 		// button.
 		sound = PlayerPrefs.GetInt (MenuManager.soundKEY, 1);
 		if (sound == 0) {
+			newBestSource.gameObject.SetActive (false);
 			soundBtn.GetComponent<Image> ().sprite = soundOff;
 		} else {
 			 newBestSource.gameObject.SetActive (true);

@@ -70,8 +70,8 @@ public class MissionManager : MonoBehaviour
 	}
 	void Update()
 	{
-		// isObjectiveMet is only cleared in Awake, so once it is set this returns true on every
-		// later frame.
+		// isObjectiveMet is cleared only when a run starts (here in Awake and in
+		// CarAnimMovement.RESET), so once it is set this returns true on every later frame.
 		if (checkObjectives())
 		{
 			MissionComplete();

@@ -93,8 +93,8 @@ namespace UnityEngine {
 		public static void Release(KeyCode key) { if (Input.held.Remove(key)) Input.released.Add(key); }
 		public static void Tilt(float x) { Input.acceleration = new Vector3(x, 0, 0); }
 
-		// Finds an object of the scene by name, active or not.
-		public static GameObject Find(string name) { return objects.FirstOrDefault(o => !o.destroyed && o.name == name); }
+		// Finds an object of the scene by name, an active one first.
+		public static GameObject Find(string name) { return objects.Where(o => !o.destroyed && o.name == name).OrderBy(o => !o.activeInHierarchy).FirstOrDefault(); }
 
 		public static IEnumerable<Component> Components(GameObject go) { return go.components.ToList(); }
 
@@ -149,14 +149,18 @@ namespace UnityEngine {
 
 		internal static void Schedule(MonoBehaviour script, string method, float seconds) { invokes.Add((script, method, clock + seconds, frame)); }
 
-		// Runs Awake for the scripts of an active object and its active children that are not yet awake.
-		internal static void Awaken(GameObject root, bool children = true) {
+		// Runs Awake, then OnEnable, for the scripts of an active object and its active children that are not
+		// yet awake; when the object has just become active, OnEnable for those already awake too.
+		internal static void Awaken(GameObject root, bool children = true, bool enabling = false) {
 			if (building || !objects.Contains(root)) return;
 			foreach (GameObject g in children ? Tree(root).ToList() : new List<GameObject> { root }) {
 				foreach (MonoBehaviour s in g.components.OfType<MonoBehaviour>().ToList()) {
-					if (s.awake || !g.activeInHierarchy) continue;
-					s.awake = true;
-					Call(s, "Awake");
+					if (!g.activeInHierarchy || (s.awake && !enabling)) continue;
+					if (!s.awake) {
+						s.awake = true;
+						Call(s, "Awake");
+					}
+					Call(s, "OnEnable");
 				}
 			}
 		}

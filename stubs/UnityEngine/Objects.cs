@@ -37,7 +37,7 @@ namespace UnityEngine {
 			if (active == value) return;
 			bool was = activeInHierarchy;
 			active = value;
-			if (activeInHierarchy) Host.Awaken(this);
+			if (activeInHierarchy) Host.Awaken(this, enabling: true);
 			else if (was) Host.Disabled(this);
 		}
 		public T GetComponent<T>() where T : class { return components.OfType<T>().FirstOrDefault(); }
