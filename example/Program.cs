@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
@@ -62,6 +63,22 @@ public static class Program {
 		}
 	}
 
+	// The controls that carry the presses which the scripts hide, show or lock.
+	static readonly Dictionary<string, string[]> controls = new Dictionary<string, string[]> {
+		{ "BuyCar", new[] { "BuyBtn" } },
+		{ "SelectCar", new[] { "SelectBtn" } },
+		{ "PauseBtn", new[] { "PauseBtn" } },
+		{ "ControlsBtn", new[] { "AccelBtn", "ManualBtn" } },
+		{ "NOSBtnDown", new[] { "NOSBtn" } },
+		{ "NOSBtnUp", new[] { "NOSBtn" } },
+	};
+
+	// A control takes a press only while it is active and its Button, if it has one, is interactable.
+	static bool Takes(GameObject control) {
+		Button button = control.GetComponent<Button>();
+		return control.activeInHierarchy && (button == null || button.interactable);
+	}
+
 	// A press of a UI control: calls the method on one of the object's scripts, or on the object itself.
 	static string Click(string name, string method, string arg) {
 		GameObject go = Host.Find(name);
@@ -69,6 +86,10 @@ public static class Program {
 		foreach (object target in Host.Components(go).Cast<object>().Append(go)) {
 			MethodInfo m = target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public);
 			if (m == null) continue;
+			// Each mission entry under Level Holder carries LoadMission with its own id.
+			GameObject[] carriers = method == "LoadMission" ? new[] { Host.Find("Level Holder").transform.GetChild(int.Parse(arg)).gameObject }
+				: controls.ContainsKey(method) ? controls[method].Select(Host.Find).Where(c => c != null).ToArray() : new GameObject[0];
+			if (carriers.Length > 0 && !carriers.Any(Takes)) return "refused: " + string.Join(", ", carriers.Select(c => c.name)) + " takes no press now (hidden or locked)";
 			object[] args = null;
 			if (m.GetParameters().Length == 1) {
 				Type t = m.GetParameters()[0].ParameterType;
@@ -103,6 +124,13 @@ public static class Program {
 	static string ShowObject(string name) {
 		GameObject go = Host.Find(name);
 		if (go == null) return "no object " + name;
-		return name + ": " + (go.activeInHierarchy ? "active" : "inactive") + ", position " + go.transform.position + Speed(go);
+		return name + ": " + (go.activeInHierarchy ? "active" : "inactive") + ", position " + go.transform.position + Speed(go) + Playing(go);
+	}
+
+	// Whether a sound plays or a skid trail is drawn, where the object has one.
+	static string Playing(GameObject go) {
+		AudioSource sound = go.GetComponent<AudioSource>();
+		TrailRenderer trail = go.GetComponent<TrailRenderer>();
+		return (sound == null ? "" : sound.isPlaying ? ", playing" : ", silent") + (trail == null ? "" : trail.enabled ? ", trail on" : ", trail off");
 	}
 }

@@ -3,16 +3,17 @@ using UnityEngine;
 using Xunit;
 
 public class CareerTests : Play {
-	static void StartMission(int id) {
+	static void StartMission(int id, string mode = "EndlessModeBtn") {
 		Load(1);
-		Do("click MissionCanvas SetActive true", "click MissionCanvas LoadMission " + id, "click MissionCanvas NextBtn");
+		Do("click GarageManager " + mode, "click MissionCanvas SetActive true", "click MissionCanvas LoadMission " + id, "click MissionCanvas NextBtn");
 		Assert.Equal(3, Application.loadedLevel);
 	}
 
 	[Fact]
 	public void J26_J27_MissionRunFromTapToGoal() {
 		PlayerPrefs.SetInt("playerCash", 100);
-		StartMission(0);
+		// After a time trial was chosen, the mission runs without the time bar and its timer.
+		StartMission(0, "TimeTrialBtn");
 		Assert.Equal("Distance Left", Txt("MissionTitle"));
 		Assert.Equal(MissionMenuScript.missionObjective[0], Txt("MissionTxt"));
 		Assert.False(On("Target Bar") || On("CanvasCar1"));
@@ -45,6 +46,7 @@ public class CareerTests : Play {
 	[Fact]
 	public void TheTenMissionsCheckTheirGoals() {
 		PlayerPrefs.SetInt("selectedCar", 5);
+		PlayerPrefs.SetInt(MissionMenuScript.missionLockKEY, 1);
 		var goals = new (Action<int> set, int goal, string unit, string target)[] {
 			(n => CarAnimMovement.closeCalls = n, 5, "", " / 5"),
 			(n => CarAnimMovement.closeXP = n, 3, "", " / 3"),

@@ -100,8 +100,10 @@ public class EndTests : Play {
 		Assert.Equal(0, PlayerPrefs.GetInt(MenuManager.soundKEY, 1));
 		Assert.DoesNotContain(sources, s => s.enabled);
 		Assert.Equal("SoundOff", C<Image>("SoundBtn").sprite.name);
+		Assert.False(On("NewBestSound"));
 		Do("click GameManager SoundToggle");
 		Assert.All(sources, s => Assert.True(s.enabled));
+		Assert.True(On("NewBestSound"));
 		Assert.Equal("SoundOn", C<Image>("SoundBtn").sprite.name);
 		Do("click GameManager MusicToggle");
 		Assert.False(On("Music"));

@@ -18,6 +18,16 @@ public class GarageTests : Play {
 	}
 
 	[Fact]
+	public void MainMenuAfterAPausedRunMovesAndLeadsToTheGarage() {
+		StartRun();
+		Do("click GameManager PauseBtn", "click GameManager MainMenuBtn");
+		Wait(1);
+		Assert.Equal(1, O("MenuCar").transform.position.z, 1);
+		Do("click MenuManager GarageBtn");
+		Assert.Equal(1, Application.loadedLevel);
+	}
+
+	[Fact]
 	public void J2_GarageOpensWithSavedState() {
 		PlayerPrefs.SetInt("playerCash", 1234);
 		PlayerPrefs.SetInt("selectedCar", 2);
@@ -56,6 +66,10 @@ public class GarageTests : Play {
 
 	[Fact]
 	public void J4_SelectedCarDrivesTheNextRun() {
+		Load(1);
+		Do("click GarageManager NextBtn");
+		Assert.StartsWith("refused", Program.Run("click GarageManager SelectCar"));
+		Assert.Equal(0, PlayerPrefs.GetInt("selectedCar", 0));
 		PlayerPrefs.SetString("carsBought", "110000");
 		Load(1);
 		Do("click GarageManager NextBtn", "click GarageManager SelectCar");
@@ -78,6 +92,8 @@ public class GarageTests : Play {
 		Assert.Equal("$11900", Txt("PlayerCashTxt"));
 		Wait(2.1f);
 		Assert.Equal("$2000", Txt("PlayerCashTxt"));
+		Assert.StartsWith("refused", Program.Run("click GarageManager BuyCar"));
+		Assert.Equal(2000, PlayerPrefs.GetInt("playerCash", 0));
 	}
 
 	[Fact]
@@ -117,10 +133,14 @@ public class GarageTests : Play {
 			Assert.Equal(open, C<Button>("Mission" + i).interactable);
 		}
 		Assert.StartsWith("Take 3 CLOSE COMBO CALLS", Txt("ObjectiveTxt"));
+		Assert.StartsWith("refused", Program.Run("click MissionCanvas LoadMission 4"));
+		Assert.StartsWith("Take 3 CLOSE COMBO CALLS", Txt("ObjectiveTxt"));
+		Assert.Equal(2, MissionMenuScript.missionID);
 	}
 
 	[Fact]
 	public void J9_StartMissionNeedsThePoliceCarForTheLastTwo() {
+		PlayerPrefs.SetInt(MissionMenuScript.missionLockKEY, 9);
 		Load(1);
 		Do("click MissionCanvas SetActive true", "click MissionCanvas LoadMission 8", "click MissionCanvas NextBtn");
 		Assert.True(On("PolicePanel") && GarageManager.isCareer);

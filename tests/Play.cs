@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -13,9 +14,14 @@ using Xunit;
 public abstract class Play {
 	protected readonly StringWriter output = new StringWriter();
 
+	// A fresh player: each test sets the scripts' statics back to their values before any test ran.
+	static readonly (FieldInfo field, object value)[] firstStatics = typeof(GameManager).Assembly.GetTypes()
+		.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)).Where(f => !f.IsInitOnly && !f.IsLiteral).Select(f => (f, f.GetValue(null))).ToArray();
+
 	protected Play() {
 		Scenes.Register();
 		Host.Reset(7);
+		foreach (var s in firstStatics) s.field.SetValue(null, s.value);
 		Console.SetOut(output);
 	}
 

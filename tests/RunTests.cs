@@ -73,7 +73,7 @@ public class RunTests : Play {
 		Assert.InRange(Speed, 15 - 0.7f, 15);
 		Do("release DownArrow");
 		Host.Step();
-		Assert.False(Car.tireRenderer.Any(t => t.enabled) || CarAnimMovement.showBrakeSprite);
+		Assert.False(Car.tireRenderer.Any(t => t.enabled) || CarAnimMovement.showBrakeSprite || CarAnimMovement.isBrakeSound);
 		Do("hold UpArrow");
 		Wait(4);
 		skids = Count("SkidSprite(Clone)");
@@ -85,6 +85,9 @@ public class RunTests : Play {
 		Wait(0.5f);
 		Assert.Equal(skids, Count("SkidSprite(Clone)"));
 		Assert.False(CarAnimMovement.showBrakeSprite || Car.tireRenderer.Any(t => t.enabled));
+		Assert.True(Speed > 20);
+		Do("click P1 BrakeDown");
+		Assert.True(Car.tireRenderer.All(t => t.enabled) && C<AudioSource>("BrakeSound").isPlaying);
 	}
 
 	[Fact]
@@ -119,6 +122,12 @@ public class RunTests : Play {
 		Wait(2.5f);
 		Assert.False(On("NOSSlider") || On("NOSLights") || On("NOSBtn"));
 		Assert.False(C<AudioSource>("NOSSound").isPlaying);
+		Assert.StartsWith("refused", Program.Run("click P1 NOSBtnDown"));
+		Do("release Space", "release UpArrow");
+		Place(2, -4);
+		Until(() => CarAnimMovement.closeCalls == 2, 3);
+		Assert.True(On("NOSSlider") && On("NOSBtn"));
+		Assert.Equal(10, C<Slider>("NOSSlider").value, 3);
 	}
 
 	[Fact]

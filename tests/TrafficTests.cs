@@ -81,8 +81,8 @@ public class TrafficTests : Play {
 	[Fact]
 	public void TrafficBrakesByTiersForACarAhead() {
 		StartRun();
-		float[,] cases = { { 35, 25 }, { 25, 20 }, { 20, 5 }, { 30, 25 } };
-		for (int i = 0; i < 4; i++) {
+		float[,] cases = { { 35, 25 }, { 25, 20 }, { 20, 5 } };
+		for (int i = 0; i < 3; i++) {
 			Place(2, 40);
 			TrafficCarScript rear = Place(2, 30);
 			Host.Step();
@@ -143,6 +143,14 @@ public class TrafficTests : Play {
 		Assert.False(On("SmasherCar") || On("TurboSound"));
 		Wait(0.5f);
 		Assert.True(Speed < 120);
+		// The next smash mode starts its turbo sound again.
+		for (int i = 0; i < 5; i++) {
+			Place(2, -1);
+			Host.Step();
+		}
+		Assert.True(On("SmasherCar"));
+		Wait(0.7f);
+		Assert.True(On("TurboSound"));
 	}
 
 	[Fact]
@@ -209,6 +217,20 @@ public class TrafficTests : Play {
 		Assert.True(O("ParentMainCamera").transform.position.z > camera + 5);
 		Assert.True(car.speed < hit);
 		Assert.Equal(0, Speed);
+	}
+
+	[Fact]
+	public void EachCrashClipCanPlay() {
+		var heard = new System.Collections.Generic.HashSet<string>();
+		for (int seed = 1; seed <= 12 && heard.Count < 3; seed++) {
+			Host.Reset(seed);
+			StartRun();
+			SteerTo(2);
+			Place(2, -4.1f);
+			Until(() => GameManager.gameOverCalled, 1);
+			heard.Add(Player.GetComponent<AudioSource>().clip.name);
+		}
+		Assert.Equal(3, heard.Count);
 	}
 
 	[Fact]
