@@ -82,7 +82,7 @@ public class TrafficTests : Play {
 	public void TrafficBrakesByTiersForACarAhead() {
 		StartRun();
 		float[,] cases = { { 35, 25 }, { 25, 20 }, { 20, 5 } };
-		for (int i = 0; i < 3; i++) {
+		for (int i = 0; i < cases.GetLength(0); i++) {
 			Place(2, 40);
 			TrafficCarScript rear = Place(2, 30);
 			Host.Step();
