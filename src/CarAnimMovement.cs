@@ -655,7 +655,7 @@ public class CarAnimMovement : MonoBehaviour {
 
 	/// <summary>
 	/// Game type 0 ends the run on a hit with live traffic. Other types lock the car and respawn
-	/// it.
+	/// it on a hit with traffic. Other objects crash nothing.
 	/// </summary>
 	void OnCollisionEnter(Collision other) {
 		if(GarageManager.gameType == 0) {
@@ -691,7 +691,7 @@ public class CarAnimMovement : MonoBehaviour {
 				oppositeLaneBar.SetActive(false);
 				GameManager.gameover=true;
 			}
-		} else {
+		} else if(other.gameObject.tag == "Traffic") {
 			// carLocked skips Update's driving code until bringNewCar clears it 1.5 s later.
 			carLocked=true;
 			if(siren) {

@@ -154,10 +154,10 @@ public class TrafficCarScript : MonoBehaviour {
 			slowSpeed = 0f;
 			SlowDown();
 		}
-		// Within 15 units, drop to the next lower tier: 35 becomes 25, 25 becomes 20, and 20 or
-		// less becomes 5. Negative (oncoming) speeds land in the last branch and never exceed the
-		// target, so they never brake.
-		if (Physics.Raycast (rayPt.position, Vector3.forward, out hit, 15)) {
+		// Otherwise, within 15 units, drop to the next lower tier: 35 becomes 25, 25 becomes 20, and
+		// 20 or less becomes 5. Negative (oncoming) speeds land in the last branch and never exceed
+		// the target, so they never brake.
+		else if (Physics.Raycast (rayPt.position, Vector3.forward, out hit, 15)) {
 			if (speed <= trafficSpeed[2] && speed > trafficSpeed[1]) {
 				slowSpeed = trafficSpeed[1];
 				SlowDown ();
@@ -169,6 +169,9 @@ public class TrafficCarScript : MonoBehaviour {
 				SlowDown ();
 			}
 		}else if (shouldTurn == 1){
+			// The lane rays start where the car is now, not where it spawned.
+			rightRay.origin = leftRay.origin = rightBehindRay.origin = leftBehindRay.origin = new Vector3 (gameObject.transform.position.x, 1, gameObject.transform.position.z);
+			rightForwardRay.origin = rightImmediateRay.origin = leftForwardRay.origin = leftImmediateRay.origin = rayPt.position;
 			if (rightOrLeft == 0) {
 				if (Physics.Raycast (rightRay, out hit, 2) || Physics.Raycast (rightBehindRay, out hit, 2) || Physics.Raycast (rightForwardRay, out hit, 2) || Physics.Raycast (rightImmediateRay, out hit, 2)) {
 					shouldTurn = 0;

@@ -11,9 +11,7 @@ public class EndTests : Play {
 	}
 
 	static void Crash() {
-		SteerTo(2);
-		Place(2, -8);
-		Until(() => GameManager.gameOverCalled, 2);
+		SteerInto(() => GameManager.gameOverCalled);
 	}
 
 	[Fact]
@@ -42,6 +40,7 @@ public class EndTests : Play {
 	public void J22_GameOverPaysOutAndSavesTheBest() {
 		PlayerPrefs.SetInt("playerCash", 1000);
 		StartRun();
+		Wait(1);
 		Crash();
 		int money = Mathf.RoundToInt(GameManager.dist / 1000 * 500) + CarAnimMovement.closeCalls * 50 + CarAnimMovement.topSpeedTime * 10;
 		Assert.Equal(money, GameManager.money);

@@ -59,6 +59,16 @@ public abstract class Play {
 		Do("release " + key);
 	}
 
+	// Steers right into a traffic car alongside in the next lane, until done.
+	protected static TrafficCarScript SteerInto(Func<bool> done) {
+		if (GameManager.accelerometer) Do("click GameManager ControlsBtn");
+		TrafficCarScript car = Place(2, -1);
+		Do("hold RightArrow");
+		Until(done, 1);
+		Do("release RightArrow");
+		return car;
+	}
+
 	// A traffic car from the scene's own templates, placed dz from the player in lane x.
 	protected static TrafficCarScript Place(float x, float dz) {
 		GameObject prefab = C<TrafficManager>("TrafficManager").trafficCars[0];

@@ -30,6 +30,19 @@ public class TrafficTests : Play {
 		Do("release H");
 		Host.Step();
 		Assert.False(C<AudioSource>("HornSound").isPlaying);
+		// A car that has driven on since it spawned stops turning where its target lane is taken.
+		StartRun();
+		SteerTo(5.5f);
+		car = Place(5.5f, 12);
+		Do("hold H");
+		Host.Step();
+		Do("release H");
+		Until(() => car.transform.position.x < 4.7f, 1);
+		Place(2, car.transform.position.z + 2.1f - Pos.z);
+		Host.Step();
+		float x = car.transform.position.x;
+		Wait(0.5f);
+		Assert.Equal(x, car.transform.position.x);
 		StartRun("TwoWay");
 		SteerTo(2);
 		car = Place(2, 12);
@@ -94,6 +107,8 @@ public class TrafficTests : Play {
 		Place(2, 40);
 		TrafficCarScript close = Place(2, 34.5f);
 		Host.Step();
+		// Within 2 units it brakes toward a stop, not to a tier.
+		Assert.Equal(0, close.slowSpeed);
 		float start = close.speed;
 		Wait(1);
 		Assert.True(close.speed < start - 4);
@@ -204,12 +219,11 @@ public class TrafficTests : Play {
 	[Fact]
 	public void J20_CrashEndsAnEndlessRun() {
 		StartRun();
-		SteerTo(2);
-		TrafficCarScript car = Place(2, -8);
-		Until(() => GameManager.gameOverCalled, 2);
+		TrafficCarScript car = SteerInto(() => GameManager.gameOverCalled);
 		Assert.Equal(0, Speed);
 		Assert.True(On("FxExplosion") && On("ScorePanel"));
-		Assert.Equal(2, O("FxExplosion").transform.position.x, 0);
+		// Where the two bodies overlap: the traffic car's side at 1.2, the player's at x + 0.7.
+		Assert.InRange(O("FxExplosion").transform.position.x, 1.2f, Pos.x + 0.7f);
 		Assert.Contains(Player.GetComponent<AudioSource>().clip, Car.crashClips);
 		Assert.Equal(0, car.slowSpeed);
 		float camera = O("ParentMainCamera").transform.position.z, hit = car.speed;
@@ -225,9 +239,7 @@ public class TrafficTests : Play {
 		for (int seed = 1; seed <= 12 && heard.Count < 3; seed++) {
 			Host.Reset(seed);
 			StartRun();
-			SteerTo(2);
-			Place(2, -4.1f);
-			Until(() => GameManager.gameOverCalled, 1);
+			SteerInto(() => GameManager.gameOverCalled);
 			heard.Add(Player.GetComponent<AudioSource>().clip.name);
 		}
 		Assert.Equal(3, heard.Count);
@@ -236,10 +248,8 @@ public class TrafficTests : Play {
 	[Fact]
 	public void CrashOutsideEndlessBringsTheCarBack() {
 		StartRun("TimeTrialBtn");
-		SteerTo(2);
-		Place(2, -8);
 		Place(5.5f, 60);
-		Until(() => O("BodyCollider").GetComponent<BoxCollider>().isTrigger, 2);
+		SteerInto(() => O("BodyCollider").GetComponent<BoxCollider>().isTrigger);
 		float z = Pos.z;
 		Wait(1.3f);
 		Assert.Equal(0, Speed);
@@ -249,5 +259,10 @@ public class TrafficTests : Play {
 		Assert.False(GameManager.gameover);
 		Wait(2.1f);
 		Assert.False(O("BodyCollider").GetComponent<BoxCollider>().isTrigger);
+		// A solid object that is not traffic, such as a barrier, crashes nothing.
+		new GameObject("Barrier").AddComponent<BoxCollider>().transform.position = Pos + new Vector3(0, 0, 3);
+		Do("hold UpArrow");
+		Wait(1.5f);
+		Assert.True(Speed > 15);
 	}
 }
