@@ -31,7 +31,7 @@ public class ScorePanelManager : MonoBehaviour
 	void Start()
 	{
 		// Distance in km rounded to two decimals. For example, 1234 m becomes 1.23.
-		string temp = (GameManager.dist / 1000f).ToString("f2");
+		string temp = (GameManager.dist / 1000f).ToString("f2", CultureInfo.InvariantCulture);
 		totalDist = float.Parse(temp,CultureInfo.InvariantCulture.NumberFormat);
 
 		totalMoney = GameManager.money;
@@ -111,8 +111,9 @@ public class ScorePanelManager : MonoBehaviour
 		closeCallsCashTxt.text = string.Empty + currCalls * 50;
 		topspeedCashTxt.text = string.Empty + currTopSpeed * 10;
 
-		// Each frame closes deltaTime * 8 of the remaining gap to the final score.
-		currScore = System.Convert.ToInt32(Mathf.Lerp(currScore, GameManager.score, Time.deltaTime * 8));
+		// Each frame closes deltaTime * 8 of the remaining gap to the final score, rounded up so
+		// the last few points are reached too.
+		currScore = Mathf.CeilToInt(Mathf.Lerp(currScore, GameManager.score, Time.deltaTime * 8));
 		
 		totalCashTxt.text = string.Empty + currMoney;
 		totalScoreTxt.text = string.Empty + currScore;

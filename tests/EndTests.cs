@@ -39,6 +39,8 @@ public class EndTests : Play {
 	[Fact]
 	public void J22_GameOverPaysOutAndSavesTheBest() {
 		PlayerPrefs.SetInt("playerCash", 1000);
+		// A device whose culture writes a decimal comma.
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
 		StartRun();
 		Wait(1);
 		Crash();
@@ -57,8 +59,9 @@ public class EndTests : Play {
 		Wait(2);
 		Assert.Equal("" + money, Txt("TotalCashTxt"));
 		Assert.Equal("" + CarAnimMovement.closeCalls * 50, Txt("CloseCallsCashTxt"));
-		// The score closes a share of the gap each frame, rounded, so it settles up to 3 short.
-		Assert.InRange(int.Parse(Txt("TotalScoreTxt")), GameManager.score - 3, GameManager.score);
+		// The distance counts up in 0.1 km steps, so a run under 100 m shows one step.
+		Assert.Equal("50", Txt("DistCashTxt"));
+		Assert.Equal("" + GameManager.score, Txt("TotalScoreTxt"));
 	}
 
 	[Fact]

@@ -62,6 +62,7 @@ namespace UnityEngine {
 		public static float Lerp(float a, float b, float t) { t = t < 0 ? 0 : t > 1 ? 1 : t; return a + (b - a) * t; }
 		public static float Round(float f) { return (float)System.Math.Round(f); }
 		public static int RoundToInt(float f) { return (int)System.Math.Round(f); }
+		public static int CeilToInt(float f) { return (int)System.Math.Ceiling(f); }
 		public static int Max(int a, int b) { return a > b ? a : b; }
 	}
 
