@@ -274,7 +274,7 @@ public class CarAnimMovement : MonoBehaviour {
 				if(tHornOnParam <= 1) {
 					tHornOnParam+=Time.deltaTime*2.5f;
 					headLightL.range=Mathf.Lerp(headLightL.range, 18.0f, tHornOnParam);
-					headLightR.range=Mathf.Lerp(headLightL.range, 18.0f, tHornOnParam);
+					headLightR.range=Mathf.Lerp(headLightR.range, 18.0f, tHornOnParam);
 				}
 			} else {
 				hornPressed=false;
@@ -460,9 +460,9 @@ public class CarAnimMovement : MonoBehaviour {
 				}
 			} if(GameManager.accelerometer) {
 				// Tilt moves the car by acceleration.x / SmoothFactor. The 0.05 dead zone ignores
-				// small tilts, and the screen buttons also count as tilt input here.
+				// small tilts, and the screen buttons also count here, moving by the touch step.
 				if((Input.acceleration.x > 0.05f || rightPressed) && transform.position.x < 6) {
-					transform.Translate((Input.acceleration.x / SmoothFactor), 0, 0);
+					transform.Translate((rightPressed ? rightLeftSpeed : Input.acceleration.x / SmoothFactor), 0, 0);
 					if (carBody.transform.rotation.z <= 0.05f) {
 						carBody.transform.Rotate(0, carBody.transform.rotation.y, 0.5f);
 					} if (carBody.transform.rotation.y <= 0.025) {
@@ -476,7 +476,7 @@ public class CarAnimMovement : MonoBehaviour {
 					}
 				}
 				if((Input.acceleration.x <- 0.05f || leftPressed) && transform.position.x > -6) {
-					transform.Translate((Input.acceleration.x / SmoothFactor), 0, 0);
+					transform.Translate((leftPressed ? -rightLeftSpeed : Input.acceleration.x / SmoothFactor), 0, 0);
 					if (carBody.transform.rotation.z >= -0.05f) {
 						carBody.transform.Rotate(0, carBody.transform.rotation.y, -0.5f);
 					} if (carBody.transform.rotation.y >= -0.025) {
@@ -648,9 +648,9 @@ public class CarAnimMovement : MonoBehaviour {
 	}
 
 	public void NOSBtnUp() {
-		hornCalled=false;
+		NOSCalled=false;
 		NOSPressed=false;
-		hornSound.Stop();
+		NOSSound.Stop();
 	}
 
 	/// <summary>

@@ -72,7 +72,8 @@ public class MissionManager : MonoBehaviour
 	{
 		// isObjectiveMet is cleared only when a run starts (here in Awake and in
 		// CarAnimMovement.RESET), so once it is set this returns true on every later frame.
-		if (checkObjectives())
+		// MissionComplete ends the run, so it runs once.
+		if (checkObjectives() && !GameManager.gameover)
 		{
 			MissionComplete();
 		}

@@ -191,8 +191,8 @@ public class TrafficCarScript : MonoBehaviour {
 	}
 
 	void MoveRight() {
-		// Slides at 2 units/s until x reaches pointToMoveTo. indicatorEntered makes sure the
-		// blinking starts only once per car.
+		// Slides at 2 units/s until x reaches pointToMoveTo, where the blinking stops.
+		// indicatorEntered makes sure the blinking starts only once per car.
 		if (transform.position.x < pointToMoveTo && !isCrashed && (shouldTurn != 0)) {
 			rb.velocity = new Vector3 (2, 0, rb.velocity.z);
 			if (!indicatorEntered) {
@@ -203,6 +203,7 @@ public class TrafficCarScript : MonoBehaviour {
 		} else {
 			rb.velocity = new Vector3 (0, 0, rb.velocity.z);
 			IndicatorLights.transform.GetChild (0).gameObject.SetActive (false);
+			CancelInvoke ("IndicatorBlink");
 		}
 	}
 
@@ -218,11 +219,13 @@ public class TrafficCarScript : MonoBehaviour {
 		} else {
 			rb.velocity = new Vector3 (0, 0, rb.velocity.z);
 			IndicatorLights.transform.GetChild (1).gameObject.SetActive (false);
+			CancelInvoke ("IndicatorBlink");
 		}
 	}
 
 	/// <summary>
-	/// Toggles every 0.2 s and keeps rescheduling itself until shouldTurn becomes 0.
+	/// Toggles every 0.2 s and keeps rescheduling itself until shouldTurn becomes 0 or the turn is
+	/// done.
 	/// </summary>
 	void IndicatorBlink(){
 		if (shouldTurn != 0) {

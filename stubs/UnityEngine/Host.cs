@@ -148,6 +148,7 @@ namespace UnityEngine {
 		}
 
 		internal static void Schedule(MonoBehaviour script, string method, float seconds) { invokes.Add((script, method, clock + seconds, frame)); }
+		internal static void Cancel(MonoBehaviour script, string method) { invokes.RemoveAll(i => i.script == script && i.method == method); }
 
 		// Runs Awake, then OnEnable, for the scripts of an active object and its active children that are not
 		// yet awake; when the object has just become active, OnEnable for those already awake too.

@@ -68,6 +68,7 @@ namespace UnityEngine {
 	public class MonoBehaviour : Behaviour {
 		internal bool awake, started;
 		public void Invoke(string methodName, float time) { Host.Schedule(this, methodName, time); }
+		public void CancelInvoke(string methodName) { Host.Cancel(this, methodName); }
 		public static void print(object message) { Debug.Log(message); }
 	}
 
