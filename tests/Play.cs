@@ -50,22 +50,22 @@ public abstract class Play {
 		Assert.True(done());
 	}
 
-	// Steers with the arrow keys (after switching to them) until x is reached.
-	protected static void SteerTo(float x) {
+	// Steers with the arrow keys (after switching to them) until done.
+	static void Steer(string key, Func<bool> done, float seconds) {
 		if (GameManager.accelerometer) Do("click GameManager ControlsBtn");
-		string key = x > Pos.x ? "RightArrow" : "LeftArrow";
 		Do("hold " + key);
-		Until(() => Math.Abs(Pos.x - x) < 0.15f, 5);
+		Until(done, seconds);
 		Do("release " + key);
+	}
+
+	protected static void SteerTo(float x) {
+		Steer(x > Pos.x ? "RightArrow" : "LeftArrow", () => Math.Abs(Pos.x - x) < 0.15f, 5);
 	}
 
 	// Steers right into a traffic car alongside in the next lane, until done.
 	protected static TrafficCarScript SteerInto(Func<bool> done) {
-		if (GameManager.accelerometer) Do("click GameManager ControlsBtn");
 		TrafficCarScript car = Place(2, -1);
-		Do("hold RightArrow");
-		Until(done, 1);
-		Do("release RightArrow");
+		Steer("RightArrow", done, 1);
 		return car;
 	}
 
