@@ -69,7 +69,7 @@ public class TrafficCarScript : MonoBehaviour {
 		rightBehindRay = new Ray (new Vector3 (gameObject.transform.position.x, 1, gameObject.transform.position.z), new Vector3 (1, 0, -1));
 		leftBehindRay = new Ray (new Vector3 (gameObject.transform.position.x, 1, gameObject.transform.position.z), new Vector3 (-1, 0, -1));
 		BrakeLights.SetActive (false);
-		rand = Random.Range (0, 3);
+		rand = Random.Range (0, trafficSpeed.Length);
 		// In two-way mode, lanes 0 and 1 carry oncoming cars, so their speed is negated. For
 		// example, rand 2 gives -35.
 		if ((CarLane == 0 || CarLane == 1) && GarageManager.isTwoWay) {
@@ -175,7 +175,7 @@ public class TrafficCarScript : MonoBehaviour {
 			if (rightOrLeft == 0) {
 				if (Physics.Raycast (rightRay, out hit, 2) || Physics.Raycast (rightBehindRay, out hit, 2) || Physics.Raycast (rightForwardRay, out hit, 2) || Physics.Raycast (rightImmediateRay, out hit, 2)) {
 					shouldTurn = 0;
-					rb.velocity = new Vector3 (0, 0, rb.velocity.z);;
+					rb.velocity = new Vector3 (0, 0, rb.velocity.z);
 				} else {
 					MoveRight ();
 				}

@@ -24,7 +24,7 @@ public class TrafficManager : MonoBehaviour {
 			while (spawnPt == lastSpawnPt) {
 				spawnPt = Random.Range (0, spawnPts.Length);
 			}
-			GameObject newTraffic = Instantiate (trafficCars [Random.Range (0, trafficCars.Length)], spawnPts [spawnPt].position, Quaternion.identity) as GameObject;
+			GameObject newTraffic = Instantiate (trafficCars [Random.Range (0, trafficCars.Length)], spawnPts [spawnPt].position, Quaternion.identity);
 			newTraffic.GetComponent<TrafficCarScript> ().CarLane = spawnPt;
 			if (GarageManager.isTwoWay) {
 				if (spawnPt == 0 || spawnPt == 1) {
