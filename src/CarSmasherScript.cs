@@ -29,8 +29,7 @@ public class CarSmasherScript : MonoBehaviour {
 			hits++;
 			// Cheers play on every second hit only, not on each one.
 			if(hits%2==0){
-				int rand = Random.Range(0,cheerClips.Length);
-				cheers.GetComponent<AudioSource>().clip = cheerClips[rand];
+				cheers.GetComponent<AudioSource>().clip = cheerClips[Random.Range(0,cheerClips.Length)];
 				cheers.GetComponent<AudioSource>().Play();
 			}
 			// Retagging and dropping the collider and traffic script keep the same car from being

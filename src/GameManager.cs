@@ -104,8 +104,7 @@ public class GameManager : MonoBehaviour {
 		sound = PlayerPrefs.GetInt (MenuManager.soundKEY, 1);
 		movement = PlayerPrefs.GetInt (MenuManager.movementKEY, 1);
 		// Configs
-		int rand = Random.Range (0, musics.Length);
-		musicSource.clip = musics [rand];
+		musicSource.clip = musics [Random.Range (0, musics.Length)];
 		musicSource.Play ();
 		if (music == 0) {
 			musicBtn.GetComponent<Image> ().sprite = soundOff;

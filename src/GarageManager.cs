@@ -44,8 +44,7 @@ public class GarageManager : MonoBehaviour {
 		allCars = GameObject.Find ("AllCars");
 		sound = PlayerPrefs.GetInt (MenuManager.soundKEY, 1);
 		music = PlayerPrefs.GetInt (MenuManager.musicKEY, 1);
-		int rand = Random.Range (0, musicClips.Length);
-		musicSource.clip = musicClips [rand]; musicSource.Play ();
+		musicSource.clip = musicClips [Random.Range (0, musicClips.Length)]; musicSource.Play ();
 		// Entering the garage resets to endless, one-way and non-career until a mode button is
 		// pressed.
 		gameType = 0;

@@ -31,8 +31,7 @@ public class ScorePanelManager : MonoBehaviour
 	void Start()
 	{
 		// Distance in km rounded to two decimals. For example, 1234 m becomes 1.23.
-		string temp = (GameManager.dist / 1000f).ToString("f2", CultureInfo.InvariantCulture);
-		totalDist = float.Parse(temp,CultureInfo.InvariantCulture.NumberFormat);
+		totalDist = float.Parse((GameManager.dist / 1000f).ToString("f2", CultureInfo.InvariantCulture),CultureInfo.InvariantCulture.NumberFormat);
 
 		totalMoney = GameManager.money;
 
