@@ -151,12 +151,7 @@ public class CarAnimMovement : MonoBehaviour {
 		started=false;
 		sound = PlayerPrefs.GetInt(MenuManager.soundKEY, 1);
 		SetSound();
-		if(GarageManager.gameType==1 && GameManager.time > 98){
-			RESET();
-		}
-		else{
-			RESET();
-		}
+		RESET();
 		cam = GameObject.Find("ParentMainCamera");
 		forwardRay1 = new Ray(headLightL.transform.position, Vector3.forward);
 		forwardRay2 = new Ray(headLightR.transform.position, Vector3.forward);
