@@ -29,7 +29,7 @@ public class CarAnimMovement : MonoBehaviour {
 	public static int topSpeedCurrentTime;
 	public static int closeXP;
 	public static int oppositeCloseXP;
-	public static int totalOppsiteLaneTime;
+	public static int totalOppositeLaneTime;
 	public static int currOppositeLaneTime;
 	public static int oppositeLaneTopSpeed;
 	public static bool shouldSpawn;
@@ -176,7 +176,7 @@ public class CarAnimMovement : MonoBehaviour {
 		CarAnimMovement.closeCalls=0;
 		CarAnimMovement.closeCallsOpposite=0;
 		CarAnimMovement.currOppositeLaneTime=0;
-		CarAnimMovement.totalOppsiteLaneTime=0;
+		CarAnimMovement.totalOppositeLaneTime=0;
 		CarAnimMovement.oppositeLaneTopSpeed=0;
 		CarAnimMovement.shouldSpawn=false;
 		CarAnimMovement.isBrakeSound=false;
@@ -514,7 +514,7 @@ public class CarAnimMovement : MonoBehaviour {
 	void OppositeLaneTimeCalc() {
 		if(oppositeLaneEntered) {
 			currOppositeLaneTime++;
-			totalOppsiteLaneTime+=currOppositeLaneTime;
+			totalOppositeLaneTime+=currOppositeLaneTime;
 			if (topSpeedEntered) {
 				oppositeLaneTopSpeed=currOppositeLaneTime;
 			} else {

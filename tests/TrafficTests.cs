@@ -204,12 +204,12 @@ public class TrafficTests : Play {
 		Assert.True(On("OppositeLaneBar"));
 		Assert.True(CarAnimMovement.currOppositeLaneTime >= 1);
 		Until(() => Speed > 55, 40);
-		int opposite = CarAnimMovement.totalOppsiteLaneTime;
+		int opposite = CarAnimMovement.totalOppositeLaneTime;
 		Wait(2.1f);
 		Assert.True(CarAnimMovement.topSpeedTime >= 2);
 		Assert.True(On("TopSpeedBar") && On("FxFirework"));
 		Assert.Equal(CarAnimMovement.topSpeedCurrentTime + "s", Txt("TopSpeedTxt"));
-		Assert.True(CarAnimMovement.totalOppsiteLaneTime > opposite);
+		Assert.True(CarAnimMovement.totalOppositeLaneTime > opposite);
 		SteerTo(0);
 		Host.Step();
 		Assert.False(On("OppositeLaneBar"));
